@@ -1,0 +1,52 @@
+using System;
+using System.Runtime.InteropServices;
+using ApiChecker.Services;
+using Microsoft.UI.Xaml;
+using WinRT;
+
+namespace ApiChecker;
+
+public static class Program
+{
+    [DllImport("Microsoft.WindowsAppRuntime.dll", CharSet = CharSet.Unicode, ExactSpelling = true, EntryPoint = "WindowsAppRuntime_EnsureIsLoaded")]
+    private static extern int WindowsAppRuntime_EnsureIsLoaded();
+
+    [STAThread]
+    public static void Main(string[] args)
+    {
+        AppLogger.InitializeForNewSession();
+        AppLogger.Info("Запуск программы API Checker.");
+        AppLogger.Info($"Версия: {typeof(Program).Assembly.GetName().Version}");
+        AppLogger.Info("Каталог данных приложения: " + AppPaths.AppDataDirectory);
+        
+        var currentDirectory = AppContext.BaseDirectory;
+        Environment.SetEnvironmentVariable("MICROSOFT_WINDOWSAPPRUNTIME_BASE_DIRECTORY", currentDirectory);
+        AppLogger.Info("Рабочий каталог: " + currentDirectory);
+
+        try
+        {
+            var result = WindowsAppRuntime_EnsureIsLoaded();
+            if (result < 0)
+            {
+                AppLogger.Error($"WindowsAppRuntime_EnsureIsLoaded завершился с ошибкой: 0x{result:X8}");
+                Environment.Exit(result);
+            }
+            AppLogger.Info("Windows App Runtime успешно загружен.");
+        }
+        catch (Exception ex)
+        {
+            AppLogger.Error("Критическая ошибка при загрузке Windows App Runtime.", ex);
+            throw;
+        }
+
+        WinRT.ComWrappersSupport.InitializeComWrappers();
+        AppLogger.Info("Инициализация пользовательского интерфейса WinUI 3.");
+        
+        global::Microsoft.UI.Xaml.Application.Start((p) =>
+        {
+            var context = new global::Microsoft.UI.Dispatching.DispatcherQueueSynchronizationContext(global::Microsoft.UI.Dispatching.DispatcherQueue.GetForCurrentThread());
+            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            _ = new App();
+        });
+    }
+}

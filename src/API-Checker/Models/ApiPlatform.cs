@@ -1,0 +1,7 @@
+namespace ApiChecker.Models;
+
+public enum ApiPlatform
+{
+    IikoCloud,
+    SyrveLive,
+}

@@ -1,0 +1,9 @@
+namespace ApiChecker.Models;
+
+public enum CheckStatus
+{
+    None,
+    Running,
+    Success,
+    Error,
+}

@@ -1,0 +1,6 @@
+namespace ApiChecker.ViewModels;
+
+public interface IRelayCommand
+{
+    void RaiseCanExecuteChanged();
+}
