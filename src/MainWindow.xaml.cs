@@ -68,6 +68,7 @@ public sealed partial class MainWindow
         CredentialsLabel.Text = LocalizationService.T("Credentials");
         ApiKeyLabel.Text = LocalizationService.T("ApiKey");
         ApiKeyBox.PlaceholderText = LocalizationService.T("ApiKey.Placeholder");
+        OrganizationIdBox.PlaceholderText = LocalizationService.T("OrgId.Placeholder");
     }
 
     private void OnLanguageChanged()

@@ -39,6 +39,8 @@ public sealed class CheckItemViewModel : INotifyPropertyChanged
         set => SetField(ref _status, value);
     }
 
+    public override string ToString() => Name;
+
     public void Reset()
     {
         Status = CheckStatus.None;

@@ -89,6 +89,8 @@ public static class LocalizationService
         ["ApiKey"] = "API Key",
         ["ApiKey.Placeholder"] = "Ключ из iikoWeb",
         ["OrgId.Placeholder"] = "Organization ID",
+        ["Error.ApiKeyRequired"] = "Введите API Key.",
+        ["Error.OrgIdRequired"] = "Для этой проверки нужен Organization ID.",
         ["Settings.Title"] = "Настройки",
         ["Settings.Language"] = "Язык программы",
         ["Settings.Theme"] = "Тема",
@@ -130,6 +132,8 @@ public static class LocalizationService
         ["ApiKey"] = "API Key",
         ["ApiKey.Placeholder"] = "Key from iikoWeb",
         ["OrgId.Placeholder"] = "Organization ID",
+        ["Error.ApiKeyRequired"] = "Enter the API Key.",
+        ["Error.OrgIdRequired"] = "This check needs an Organization ID.",
         ["Settings.Title"] = "Settings",
         ["Settings.Language"] = "Language",
         ["Settings.Theme"] = "Theme",
@@ -179,7 +183,7 @@ public static class LocalizationService
         ["Lang.English"] = "Ағылшынша",
         ["Lang.German"] = "Немісше",
         ["Theme.System"] = "Жүйедегідей",
-        ["Theme.Light"] = "Аçıқ",
+        ["Theme.Light"] = "Ашық",
         ["Theme.Dark"] = "Қараңғы"
     };
 
