@@ -126,14 +126,8 @@ public static class Program
 
     private static IResult Answer(JsonObject body)
     {
-        var answer = new JsonObject { ["correlationId"] = Guid.NewGuid().ToString() };
-        foreach (var (key, value) in body.ToList())
-        {
-            body.Remove(key);
-            answer[key] = value;
-        }
-
-        return Results.Json(answer);
+        body.Insert(0, "correlationId", Guid.NewGuid().ToString());
+        return Results.Json(body);
     }
 
     private static IResult Error(int statusCode, string description) => Results.Json(new JsonObject
