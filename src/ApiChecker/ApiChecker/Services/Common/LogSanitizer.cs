@@ -1,5 +1,6 @@
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 
 namespace ApiChecker.Services;
 
@@ -24,7 +25,7 @@ public static class LogSanitizer
         if (bodyStart < 0)
             return text;
 
-        var prefix = text[..bodyStart];
+        var prefix = Regex.Replace(text[..bodyStart], @"(?<=Bearer )\S+", match => MaskValue(match.Value));
         var json = text[bodyStart..];
         return prefix + MaskJsonSecrets(json);
     }
