@@ -20,6 +20,7 @@ internal static class TestEnvironment
     public const string V2AppId = "stub-app-0001";
     public const string V2ClientSecret = "stub-secret-5f7a9c";
     public const string FirstOrganizationId = "0c490a15-e581-44c6-b4c3-f1a394e53d38";
+    public const string PreviousSessionLine = "[INFO] The session before a quick restart.";
 
     public static string StubUrl { get; private set; } = string.Empty;
 
@@ -28,6 +29,14 @@ internal static class TestEnvironment
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory("apichecker-tests-").FullName);
         AppPaths.EnsureCreated();
+        // A quick restart: the last session's log is there and its archive name for this second is taken.
+        File.WriteAllText(AppPaths.CurrentLogFilePath, PreviousSessionLine + "\n");
+        foreach (var time in new[] { DateTime.Now, DateTime.Now.AddSeconds(1) })
+        {
+            File.WriteAllText(Path.Combine(AppPaths.LogsDirectory, $"log-apicheck-{time:yyyy-MM-dd-HH-mm-ss}.log"), string.Empty);
+        }
+
+        AppLogger.InitializeForNewSession();
         var stub = IikoCloudStub.Program.Start("--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning");
         StubUrl = stub.Urls.First();
         Environment.SetEnvironmentVariable("APICHECKER_API_URL", StubUrl);

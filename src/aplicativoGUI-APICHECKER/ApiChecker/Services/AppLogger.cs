@@ -25,10 +25,18 @@ public static class AppLogger
             AppPaths.EnsureCreated();
             ArchiveCurrentLogIfExists();
             CurrentLogFilePath = AppPaths.CurrentLogFilePath;
-            _writer = new StreamWriter(CurrentLogFilePath, append: false, Encoding.UTF8)
+            try
             {
-                AutoFlush = true
-            };
+                _writer = new StreamWriter(CurrentLogFilePath, append: true, Encoding.UTF8)
+                {
+                    AutoFlush = true
+                };
+            }
+            catch (IOException)
+            {
+                // Журнал открыт другим запущенным экземпляром программы: этот сеанс идёт без файла журнала.
+            }
+
             _initialized = true;
             WriteInternal("INFO", "Создан новый журнал текущего сеанса.");
             WriteInternal("INFO", $"Путь к журналу: {CurrentLogFilePath}");
@@ -75,7 +83,14 @@ public static class AppLogger
 
         var archiveName = $"log-apicheck-{DateTime.Now:yyyy-MM-dd-HH-mm-ss}.log";
         var archivePath = Path.Combine(AppPaths.LogsDirectory, archiveName);
-        File.Move(AppPaths.CurrentLogFilePath, archivePath);
+        try
+        {
+            File.Move(AppPaths.CurrentLogFilePath, archivePath);
+        }
+        catch (IOException)
+        {
+            // Журнал занят другим экземпляром или архив с этим именем уже есть: журнал остаётся и дописывается.
+        }
     }
 
     private static void WriteInternal(string level, string message, Exception? exception = null)

@@ -23,7 +23,7 @@ public static class LogSanitizer
 
         var bodyStart = text.IndexOf('{');
         if (bodyStart < 0)
-            return text;
+            bodyStart = text.Length;
 
         var prefix = Regex.Replace(text[..bodyStart], @"(?<=Bearer )\S+", match => MaskValue(match.Value));
         var json = text[bodyStart..];
