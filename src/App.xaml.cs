@@ -7,7 +7,7 @@ namespace ApiChecker;
 /// Application entry point, configures startup logging and opens the main window.
 /// Точка входа приложения: настраивает запись событий и открывает главное окно.
 /// </summary>
-public partial class App : Application, global::Microsoft.UI.Xaml.Markup.IXamlMetadataProvider
+public partial class App : Application
 {
     private Window? _window;
 

@@ -120,7 +120,7 @@ public sealed partial class MainWindow
         RequestTab.IsChecked = !ViewModel.ShowResponse;
     }
 
-    private void OutputTab_Checked(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
+    private void OutputTab_Checked(object sender, RoutedEventArgs e)
     {
         if (ResponseTab.IsChecked == true)
         {
@@ -134,7 +134,7 @@ public sealed partial class MainWindow
         }
     }
 
-    private void OpenLogButton_Click(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
+    private void OpenLogButton_Click(object sender, RoutedEventArgs e)
     {
         var logPath = AppLogger.CurrentLogFilePath;
         if (string.IsNullOrWhiteSpace(logPath) || !File.Exists(logPath))
@@ -158,7 +158,7 @@ public sealed partial class MainWindow
         }
     }
 
-    private async void OpenSettingsButton_Click(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
+    private async void OpenSettingsButton_Click(object sender, RoutedEventArgs e)
     {
         var dialog = new SettingsDialog(ViewModel, this)
         {
@@ -170,7 +170,7 @@ public sealed partial class MainWindow
 
     private async Task ShowMessageAsync(string message)
     {
-        var dialog = new Microsoft.UI.Xaml.Controls.ContentDialog
+        var dialog = new ContentDialog
         {
             Title = LocalizationService.T("App.Title"),
             Content = message,
@@ -180,9 +180,9 @@ public sealed partial class MainWindow
         await dialog.ShowAsync();
     }
 
-    private void SendButton_Click(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
+    private void SendButton_Click(object sender, RoutedEventArgs e)
     {
-        if (sender is not Microsoft.UI.Xaml.Controls.Button { Tag: CheckItemViewModel check })
+        if (sender is not Button { Tag: CheckItemViewModel check })
         {
             return;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using ApiChecker.Services;
+using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using WinRT;
 
@@ -19,9 +20,9 @@ public static class Program
         AppLogger.Info($"Версия: {typeof(Program).Assembly.GetName().Version}");
         AppLogger.Info("Каталог данных приложения: " + AppPaths.AppDataDirectory);
         
-        var currentDirectory = AppContext.BaseDirectory;
-        Environment.SetEnvironmentVariable("MICROSOFT_WINDOWSAPPRUNTIME_BASE_DIRECTORY", currentDirectory);
-        AppLogger.Info("Рабочий каталог: " + currentDirectory);
+        var baseDirectory = AppContext.BaseDirectory;
+        Environment.SetEnvironmentVariable("MICROSOFT_WINDOWSAPPRUNTIME_BASE_DIRECTORY", baseDirectory);
+        AppLogger.Info("Рабочий каталог: " + baseDirectory);
 
         try
         {
@@ -39,13 +40,12 @@ public static class Program
             throw;
         }
 
-        WinRT.ComWrappersSupport.InitializeComWrappers();
+        ComWrappersSupport.InitializeComWrappers();
         AppLogger.Info("Инициализация пользовательского интерфейса WinUI 3.");
         
-        global::Microsoft.UI.Xaml.Application.Start((p) =>
+        Application.Start((p) =>
         {
-            var context = new global::Microsoft.UI.Dispatching.DispatcherQueueSynchronizationContext(global::Microsoft.UI.Dispatching.DispatcherQueue.GetForCurrentThread());
-            System.Threading.SynchronizationContext.SetSynchronizationContext(context);
+            SynchronizationContext.SetSynchronizationContext(new DispatcherQueueSynchronizationContext(DispatcherQueue.GetForCurrentThread()));
             _ = new App();
         });
     }

@@ -1,3 +1,4 @@
+using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Data;
 using ApiChecker.Models;
 
@@ -8,15 +9,15 @@ public sealed class CheckStatusToBrushConverter : IValueConverter
     public object Convert(object value, Type targetType, object parameter, string language)
     {
         if (value is not CheckStatus status)
-            return (Microsoft.UI.Xaml.Media.SolidColorBrush)Microsoft.UI.Xaml.Application.Current.Resources["InactiveBrush"];
+            return Application.Current.Resources["InactiveBrush"];
 
         return status switch
         {
-            CheckStatus.Running => (Microsoft.UI.Xaml.Media.SolidColorBrush)Microsoft.UI.Xaml.Application.Current.Resources["RunningBrush"],
-            CheckStatus.Success => (Microsoft.UI.Xaml.Media.SolidColorBrush)Microsoft.UI.Xaml.Application.Current.Resources["SuccessBrush"],
-            CheckStatus.Error => (Microsoft.UI.Xaml.Media.SolidColorBrush)Microsoft.UI.Xaml.Application.Current.Resources["ErrorBrush"],
-            CheckStatus.None => (Microsoft.UI.Xaml.Media.SolidColorBrush)Microsoft.UI.Xaml.Application.Current.Resources["InactiveBrush"],
-            _ => (Microsoft.UI.Xaml.Media.SolidColorBrush)Microsoft.UI.Xaml.Application.Current.Resources["InactiveBrush"]
+            CheckStatus.Running => Application.Current.Resources["RunningBrush"],
+            CheckStatus.Success => Application.Current.Resources["SuccessBrush"],
+            CheckStatus.Error => Application.Current.Resources["ErrorBrush"],
+            CheckStatus.None => Application.Current.Resources["InactiveBrush"],
+            _ => Application.Current.Resources["InactiveBrush"]
         };
     }
 

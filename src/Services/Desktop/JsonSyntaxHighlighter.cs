@@ -201,16 +201,16 @@ public static class JsonSyntaxHighlighter
 
     private static bool TryReadKeyword(string text, int index, out int length)
     {
-        foreach (var (keyword, kwLength) in new[] { ("true", 4), ("false", 5), ("null", 4) })
+        foreach (var keyword in new[] { "true", "false", "null" })
         {
-            if (index + kwLength <= text.Length &&
-                MemoryExtensions.Equals(text.AsSpan(index, kwLength), keyword, StringComparison.Ordinal))
+            if (index + keyword.Length <= text.Length &&
+                text.AsSpan(index, keyword.Length).Equals(keyword, StringComparison.Ordinal))
             {
                 var before = index > 0 ? text[index - 1] : '\0';
-                var after = index + kwLength < text.Length ? text[index + kwLength] : '\0';
+                var after = index + keyword.Length < text.Length ? text[index + keyword.Length] : '\0';
                 if (!char.IsLetterOrDigit(before) && !char.IsLetterOrDigit(after))
                 {
-                    length = kwLength;
+                    length = keyword.Length;
                     return true;
                 }
             }

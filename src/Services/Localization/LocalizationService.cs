@@ -48,15 +48,15 @@ public static class LocalizationService
         if (_language != AppLanguage.System)
             return _language;
 
-        var windows = Windows.Globalization.ApplicationLanguages.Languages
+        var systemLanguage = Windows.Globalization.ApplicationLanguages.Languages
             .FirstOrDefault() ?? "en";
-        if (windows.StartsWith("ru", StringComparison.OrdinalIgnoreCase))
+        if (systemLanguage.StartsWith("ru", StringComparison.OrdinalIgnoreCase))
             return AppLanguage.Russian;
-        if (windows.StartsWith("kk", StringComparison.OrdinalIgnoreCase))
+        if (systemLanguage.StartsWith("kk", StringComparison.OrdinalIgnoreCase))
             return AppLanguage.Kazakh;
-        if (windows.StartsWith("uk", StringComparison.OrdinalIgnoreCase))
+        if (systemLanguage.StartsWith("uk", StringComparison.OrdinalIgnoreCase))
             return AppLanguage.Ukrainian;
-        if (windows.StartsWith("de", StringComparison.OrdinalIgnoreCase))
+        if (systemLanguage.StartsWith("de", StringComparison.OrdinalIgnoreCase))
             return AppLanguage.German;
         return AppLanguage.English;
     }
